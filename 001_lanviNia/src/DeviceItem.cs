@@ -10,7 +10,12 @@ namespace lanviNia
 {
     #region Public EventHandlers and Classes
 
-
+    public delegate void DiscoverEventHandler(object sender, DiscoverEventArgs e);
+    public delegate void MonitorEventHandler(object sender, MonitorEventArgs e);
+    public delegate void MessageEventHandler(object sender, MessageEventArgs e);
+    public delegate void DataEventHandler(object sender, DataEventArgs e);
+    public delegate void DoubleDataEventHandler(object sender, DoubleDataEventArgs e);
+    public delegate void KeyPressedEventHandler(object sender, KeyPressedEventArgs e);
 
     public class ConnectionStateArgs : EventArgs
     {

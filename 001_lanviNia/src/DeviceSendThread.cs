@@ -101,6 +101,22 @@ namespace lanviNia
 			}
 		}
 
+		public void push( SerialPort port, List<PortCommand> cmd )
+		{
+			push( port, cmd.ToArray() );
+		}
+
+		public void push( SerialPort port, List<PortCommand> cmd, bool autoconnect )
+		{
+			push( port, cmd.ToArray(), autoconnect );
+		}
+
+		public void push( SerialPort port, PortCommand[] cmd, bool autoconnect )
+		{
+			// Without auto connect nothing is queued for a closed port.
+			if( autoconnect || port.IsOpen ) { push( port, cmd ); }
+		}
+
 		// *****************************************
 		// (De)queueing functions
 		// *****************************************

@@ -91,4 +91,19 @@ namespace lordaTia
             return result;
         }
     }
+
+    public class BaseSetting : ConfigurationElement
+    {
+        [ConfigurationProperty("key", IsRequired = true, IsKey = true)]
+        public string Key
+        {
+            get { return (string)this["key"]; }
+        }
+
+        [ConfigurationProperty("value", DefaultValue = "", IsRequired = false)]
+        public string Value
+        {
+            get { return (string)this["value"]; }
+        }
+    }
 }

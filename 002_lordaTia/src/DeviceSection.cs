@@ -218,4 +218,18 @@ namespace lordaTia
             get { return (PortName)BaseGet(Name); }
         }
     }
+    /// <summary>
+    /// A port name; the name is also its key.
+    /// </summary>
+    public class PortName : ConfigurationElement
+    {
+        public PortName() { }
+        public PortName(string name)
+        {
+            this["name"] = name;
+        }
+        [ConfigurationProperty("name", IsRequired = true, IsKey = true)]
+        public string Name
+        { get { return (string)this["name"]; } }
+    }
 }

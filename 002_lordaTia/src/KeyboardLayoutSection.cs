@@ -96,6 +96,18 @@ namespace lordaTia
             get { return (bool)this["enabled"]; }
         }
 
+        [ConfigurationProperty("confirm_values", DefaultValue = "false", IsRequired = false)]
+        public bool Confirm_values
+        {
+            get { return (bool)this["confirm_values"]; }
+        }
+
+        [ConfigurationProperty("confirm_keys", DefaultValue = "false", IsRequired = false)]
+        public bool Confirm_keys
+        {
+            get { return (bool)this["confirm_keys"]; }
+        }
+
         [ConfigurationProperty("keys", IsDefaultCollection = false)]
         public KeyboardLayoutKeyCollection Keys
         {
@@ -148,6 +160,21 @@ namespace lordaTia
         new public KeyboardLayoutKey this[string Name]
         {
             get { return (KeyboardLayoutKey)BaseGet(Name); }
+        }
+    }
+
+    public class KeyboardLayoutKey : ConfigurationElement
+    {
+        [ConfigurationProperty("number", IsRequired = true, IsKey = true)]
+        public string Number
+        {
+            get { return (string)this["number"]; }
+        }
+
+        [ConfigurationProperty("code", IsRequired = true)]
+        public string Code
+        {
+            get { return (string)this["code"]; }
         }
     }
 }

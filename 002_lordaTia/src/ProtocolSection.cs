@@ -200,4 +200,19 @@ namespace lordaTia
         }
     }
 
+    public class ProtocolDescriptor : ConfigurationElement
+    {
+        public ProtocolDescriptor() { }
+        [ConfigurationProperty("key", IsRequired=true, IsKey=true)]
+        public string Key
+        { get { return (string)this["key"]; } }
+    }
+
+    public class ProtocolColumnElement : ConfigurationElement
+    {
+        public ProtocolColumnElement() { }
+        [ConfigurationProperty("key", IsRequired=true, IsKey=true)]
+        public string Key
+        { get { return (string)this["key"]; } }
+    }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Xml;
 namespace lordaTia
 {
     /// <summary>
@@ -111,6 +112,20 @@ namespace lordaTia
         {
             return (null == this[Name]) ? false : true;
         }
+    }
+    public class SendKeyDescriptor : ConfigurationElement
+    {
+        public SendKeyDescriptor() { }
+        [ConfigurationProperty("key", IsRequired = true, IsKey = true)]
+        public string Key
+        { get { return (string)this["key"]; } }
+    }
+    public class SendKeyButton : ConfigurationElement
+    {
+        public SendKeyButton() { }
+        [ConfigurationProperty("key", IsRequired = true, IsKey = true)]
+        public string Key
+        { get { return (string)this["key"]; } }
     }
     // Layout
     public class SendKeyLayoutCollection : ConfigurationElementCollection
@@ -276,6 +291,21 @@ namespace lordaTia
         {
             get { return (string)this["value"]; }
             set { this["value"] = value; }
+        }
+    }
+    /// <summary>
+    /// An element whose text is one CDATA section, kept in its cdata property.
+    /// </summary>
+    public class CDataConfigurationElement : ConfigurationElement
+    {
+        protected override void DeserializeElement(XmlReader reader, bool serializeCollectionKey)
+        {
+            this["cdata"] = reader.ReadElementContentAsString();
+        }
+        protected override bool SerializeElement(XmlWriter writer, bool serializeCollectionKey)
+        {
+            if (writer != null) writer.WriteCData((string)this["cdata"]);
+            return true;
         }
     }
     /// <summary>

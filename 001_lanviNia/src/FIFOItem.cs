@@ -1,0 +1,9 @@
+namespace lanviNia
+{
+	/// <summary>
+	/// Description of FIFOItem.
+	/// </summary>
+	public class FIFOItem
+	{
+	}
+}
