@@ -510,6 +510,7 @@ namespace lanviNia
 			// this point belong to the old list.
 			if( devices != null ) { devices.Dispose(); }
 			devices = new DeviceList();
+			deviceFound = false;
 		}
 
 		// *****************************************

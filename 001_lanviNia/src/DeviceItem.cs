@@ -787,6 +787,7 @@ namespace lanviNia
         {
             while (monitorThread.IsAlive)
             {
+                Thread.Sleep(getMonitorSleep());
                 if (!skipMonitor)
                 {
                     TimeSpan ts = DateTime.Now - _lastMonitoring;
@@ -810,7 +811,6 @@ namespace lanviNia
                         Send(Port.Port, new PortCommand[] { new PortCommand(Commands.cmdIdentification) });
                     }
                 }
-                Thread.Sleep(getMonitorSleep());
             }
         }
 
