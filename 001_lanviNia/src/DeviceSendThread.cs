@@ -42,7 +42,7 @@ namespace lanviNia
 						for( int j = 0; j < cmd.Count; j++ )
 						{
 							// A strict comparison keeps equal priorities in arrival order.
-							if( cmd[ j ].prio != -1 && prio < cmd[ j ].prio )
+							if( cmd[ j ].prio == -1 || prio < cmd[ j ].prio )
 							{
 								cmd.Insert( j, cmds[ i ] );
 								isInserted = true;
@@ -86,6 +86,7 @@ namespace lanviNia
 					if( ht.Contains( port ) ) 
 					{ 
 						( (DeviceSendStack)ht[ port ] ).cmd.AddRange( cmd ); 
+						ht[ port ] = new DeviceSendStack( port, ( (DeviceSendStack)ht[ port ] ).cmd.ToArray() );
 					}
 					else 
 					{ 
