@@ -144,6 +144,7 @@ namespace lanviNia
 			// The caller's dictionary is filled in place, so the key is also visible to the event
 			// listeners.
 			if( !d.ContainsKey( "device_value" ) ) { d.Add( "device_value", Convert.ToString( value ) ); }
+			if( CanSendKey && EnableSendKey ) { new KeySendItem( config, d ).Send(); }
 		}
 		
 		public bool CanSendKey
