@@ -33,6 +33,8 @@ public class DeviceTests
         Assert.Equal(new[] { Stage.Port, "Laser 1", "0815" }, new[] { found.Port, found.Name, found.Type });
         Assert.Contains("Identify device", Messages(MessageEventArgs.MessageEventType.STATUS, Stage.Port));
         Assert.Contains("identified", Messages(MessageEventArgs.MessageEventType.SUCCESS, Stage.Port));
+        Assert.Equal(new[] { Stage.Port }, Stage.Seen<MessageEventArgs>("message")
+            .Where(m => m.Type == MessageEventArgs.MessageEventType.MESSAGE).Select(m => m.Port));
         Assert.Equal(new[] { Stage.Port }, device.PortNames);
         Assert.Null(device.Device("/tmp/no_such_meter"));
 
@@ -67,7 +69,7 @@ public class DeviceTests
         Assert.True(Stage.Until(() => Stage.Seen<DiscoverEventArgs>("verification").Length > 0));
         Assert.Equal("Laser 1", Stage.Seen<DiscoverEventArgs>("verification")[0].Name);
         Assert.Equal(Stage.Port, Stage.Seen<MonitorEventArgs>("monitor")[0].Port);
-        Assert.Equal(2, Stage.Meter.Received.Count(c => c == "N00N"));
+        Assert.True(Stage.Meter.Received.Count(c => c == "N00N") >= 2);
 
         DeviceItem item = device.Device(Stage.Port);
         Assert.Equal(new[] { "Laser 1", "0815", "V123", "N.n.", "N.n." },

@@ -24,8 +24,8 @@ static class Stage
 
     static Stage()
     {
-        File.Delete(Path.Combine(ApplicationSettings.RoamingUserConfigPath, ApplicationSettings.ConfigFilename));
         SerialEvents.Start();
+        File.Delete(Path.Combine(ApplicationSettings.RoamingUserConfigPath, ApplicationSettings.ConfigFilename));
         Port = Settings.Device.PortNamesPreferred[0].Name;
         Meter = new LaserMeter(Port, "0815", "V123");
     }
