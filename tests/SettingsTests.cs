@@ -12,7 +12,7 @@ public class SettingsTests
     [Fact]
     public void Settings_ReadsTheFiveSectionsWithTheirCDataTexts()
     {
-        Assert.Equal("500", Settings.Base.Base["monitor_sleep"].Value);
+        Assert.Equal("2000", Settings.Base.Base["monitor_sleep"].Value);
         Assert.Null(Settings.Base.Base["no_such_setting"]);
         Assert.Equal("Laser 1", Settings.Device.Devices["0815"].Name.Text);
         Assert.Equal("9600", Settings.Device.PortProperties["baudrate"].Value);
