@@ -110,13 +110,20 @@ public class DeviceTests
     {
         Stage.Clear();
         device.EnableDevice(Stage.Port, false);
-        Stage.Meter.Write("31..00+00000111");
-        Stage.Meter.Write("5000..+00000001");
-        device.Send(Stage.Port, new[] { new PortCommand("DROPPED") });
-        Stage.Meter.Write("13....+0815V123");
-        Assert.True(Stage.Until(() => Stage.Seen<DiscoverEventArgs>("verification").Length == 1));
-
-        device.EnableDevice(Stage.Port, true);
+        try
+        {
+            Stage.Meter.Write("31..00+00000111");
+            Stage.Meter.Write("5000..+00000001");
+            device.Send(Stage.Port, new[] { new PortCommand("DROPPED") });
+            // A disabled device still keeps the meter's details, and no monitor pass gives a 14
+            // line: once it is kept, the lines before it have been handled.
+            Stage.Meter.Write("14....+12345601");
+            Assert.True(Stage.Until(() => device.Device(Stage.Port).Values.ContainsKey(14)));
+        }
+        finally
+        {
+            device.EnableDevice(Stage.Port, true);
+        }
         Stage.Meter.Write("31..00+00000222");
         Assert.True(Stage.Until(() => Stage.Seen<DoubleDataEventArgs>("distance").Length == 1));
         Assert.Equal(22.2, Stage.Seen<DoubleDataEventArgs>("distance")[0].Value, 6);
@@ -138,7 +145,7 @@ public class DeviceTests
     [Fact]
     public void ConfigDevice_SendsTheConfigurationAgain()
     {
-        Stage.Clear();
+        Stage.AfterPass();
         device.ConfigDevice(Stage.Port);
         Assert.True(Stage.Until(() => Stage.Meter.Received.Contains("SK 2 9")));
         Assert.Equal(Configuration, Stage.Meter.Received.SkipWhile(c => c != "N01N").Take(6));
@@ -147,7 +154,7 @@ public class DeviceTests
     [Fact]
     public void Send_GoesOutInPriorityOrderWithItsState()
     {
-        Stage.Clear();
+        Stage.AfterPass();
         device.Send(Stage.Port, new[] { new PortCommand("A"), new PortCommand("B", 0, 2), new PortCommand("C", 0, 1), new PortCommand("ST", 7) });
         Assert.True(Stage.Until(() => Stage.Meter.Received.Length >= 4));
         Assert.Equal(new[] { "C", "B", "A", "ST7" }, Stage.Meter.Received.Where(c => c != "N00N"));

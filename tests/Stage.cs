@@ -74,6 +74,18 @@ static class Stage
         Meter.Clear();
     }
 
+    /// <summary>
+    /// Waits for a monitor pass's verification, so that commands given next go out before the
+    /// next pass clears the send queue. The empty line first ends the pause that a confirmed
+    /// reading puts on the monitor.
+    /// </summary>
+    public static void AfterPass()
+    {
+        Meter.Write("");
+        Clear();
+        Assert.True(Until(() => Seen<DiscoverEventArgs>("verification").Length > 0));
+    }
+
     public static T[] Seen<T>(string name) where T : EventArgs
     {
         lock (events) { return events.Where(e => e.Key == name).Select(e => (T)e.Value).ToArray(); }
