@@ -423,8 +423,9 @@ namespace lanviNia
 								// Waiting to timeout
 								Thread.Sleep( waitToSendTimeout );
 								
-								// Close port
-								p.Close();
+								// Close port, while the send thread, which reopens the closed ports in its
+								// table, holds no pass
+								lock( sendThread.get() ) { p.Close(); }
 							}
 							// Correct exiting of discover.
 							catch( ObjectDisposedException obex )
