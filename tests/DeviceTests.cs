@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
+using System.Threading;
 using lanviNia;
 using lordaTia;
 using Xunit;
@@ -89,7 +92,7 @@ public class DeviceTests
         DoubleDataEventArgs distance = Stage.Seen<DoubleDataEventArgs>("distance")[0];
         Assert.Equal(123.45, distance.Value, 6);
         Assert.Equal(Stage.Port, distance.Param["device_port"]);
-        Assert.Equal("Laser 1|0815|V123|N.n.|N.n.|m", string.Join("|", new[] { "device_name", "device_type",
+        Assert.Equal("Laser 1|0815|V123|N.n.|N.n.|cm", string.Join("|", new[] { "device_name", "device_type",
             "device_software_version", "device_number", "device_date_of_production", "unit" }.Select(k => distance.Param[k])));
         Assert.Equal(Convert.ToString(123.45), distance.Param["device_value"]);
         Assert.True(distance.Param.ContainsKey("time") && distance.Param.ContainsKey("date"));
@@ -103,6 +106,28 @@ public class DeviceTests
         DoubleDataEventArgs temperature = Stage.Seen<DoubleDataEventArgs>("temperature")[0];
         Assert.Equal(21.5, temperature.Value, 6);
         Assert.Equal("°", temperature.Param["unit"]);
+    }
+
+    [Fact]
+    public void DeviceData_IsReadWithItsDotInAnyCultureAndOtherIdsReachTheDataListeners()
+    {
+        Stage.Clear();
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            device.OnDeviceData(device, new DataEventArgs(31, "0012.345", "05", new Dictionary<string, string>()));
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
+        Assert.Equal(12.345, Assert.Single(Stage.Seen<DoubleDataEventArgs>("distance")).Value, 6);
+
+        device.OnDeviceData(device, new DataEventArgs(14, "12345601", "00", new Dictionary<string, string>()));
+        DataEventArgs[] data = Stage.Seen<DataEventArgs>("data").Where(d => d.Id == 14).ToArray();
+        Assert.Equal(2, data.Length);
+        Assert.True(data[1].Param.ContainsKey("time") && data[1].Param.ContainsKey("date"));
     }
 
     [Fact]
@@ -158,6 +183,12 @@ public class DeviceTests
         device.Send(Stage.Port, new[] { new PortCommand("A"), new PortCommand("B", 0, 2), new PortCommand("C", 0, 1), new PortCommand("ST", 7) });
         Assert.True(Stage.Until(() => Stage.Meter.Received.Length >= 4));
         Assert.Equal(new[] { "C", "B", "A", "ST7" }, Stage.Meter.Received.Where(c => c != "N00N"));
+
+        // A port that can't be opened stops no pass.
+        Stage.AfterPass();
+        device.Device(Stage.Port).Send(new SerialPort("/tmp/unplugged_meter"), new[] { new PortCommand("KEPT") });
+        device.Send(Stage.Port, new[] { new PortCommand("AFTER"), new PortCommand("AGAIN") });
+        Assert.True(Stage.Until(() => Stage.Meter.Received.Contains("AGAIN")));
     }
 
     [Fact]

@@ -48,7 +48,7 @@ public class ParseTests
     public void StringResources_DefaultsComeFromTheResourcesAndLoadReplacesThem()
     {
         StringResources texts = new StringResources();
-        Assert.Equal("m", texts.UNIT_METER);
+        Assert.Equal("cm", texts.UNIT_METER);
         Assert.Equal("Serial port Carrier detect({0})", texts.SERIALPINCHANGE_CDCHANGED);
 
         texts.load("no such file");

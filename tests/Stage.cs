@@ -48,6 +48,7 @@ static class Stage
                 device.onMessage += (s, e) => Record("message", e);
                 device.onDistance += (s, e) => Record("distance", e);
                 device.onTemperature += (s, e) => Record("temperature", e);
+                device.onData += (s, e) => Record("data", e);
                 device.onKeyPressed += (s, e) => Record("key", e);
                 Discover();
             }

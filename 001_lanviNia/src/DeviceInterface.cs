@@ -86,7 +86,7 @@ namespace lanviNia
 			if( unit == "00" )	{ distance = value / 10; }
 			if( unit == "01" )	{ distance = value / 3.2808; }
 			if( unit == "02" )	{ distance = value * 0.254; }
-			if( unit == "03" )	{ distance = value * 0.0255; }
+			if( unit == "03" )	{ distance = value * 0.0254; }
 			if( unit == "04" )	{ distance = value / 10; }
 			if( unit == "05" )	{ distance = value; }
 			if( unit == "06" )	{ distance = value / 100; }
@@ -126,9 +126,10 @@ namespace lanviNia
 				DataEventArgs dataArgs = new DataEventArgs( e );
 				if( !dataArgs.Param.ContainsKey( "time" ) ) { dataArgs.Param.Add( "time", lordaTia.SystemSettings.Time ); }
 				if( !dataArgs.Param.ContainsKey( "date" ) ) { dataArgs.Param.Add( "date", lordaTia.SystemSettings.Date ); }
-				// This calls the same delegate chain that called OnData, so any listener added to
-				// onData gets both the raw call and this copy.
-				onData( sender, dataArgs );
+				// This calls the delegate chain that called OnData, without OnData itself, so any
+				// other listener added to onData gets both the raw call and this copy.
+				DataEventHandler listeners = onData - new DataEventHandler( OnData );
+				if( listeners != null ) { listeners( sender, dataArgs ); }
 			}
 		}
 

@@ -169,7 +169,7 @@ namespace lanviNia
         public DoubleDataEventArgs(DataEventArgs e)
             : base(e.Id, e.Param)
         {
-            _value = double.Parse((string)e.Value);
+            _value = double.Parse((string)e.Value, System.Globalization.CultureInfo.InvariantCulture);
             _unit = e.Unit;
         }
         public DoubleDataEventArgs(int id, double value, Dictionary<string, string> param)

@@ -164,9 +164,13 @@ namespace lanviNia
 		
 						foreach( SerialPort key in keyColl ) 
 						{
-							// Opening may throw; nothing catches it here, so it ends the thread.
-							if( key.IsOpen == false )
-								{ key.Open(); }
+							// A port that can't be opened keeps its queue until a later pass opens it.
+							try
+							{
+								if( key.IsOpen == false )
+									{ key.Open(); }
+							}
+							catch( Exception ) { continue; }
 								
 							DeviceSendStack s = (DeviceSendStack)ht[ key ];
 							if( s.cmd.Count > 0 ) 

@@ -204,7 +204,7 @@ namespace lanviNia.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to m.
+        ///   Looks up a localized string similar to cm.
         /// </summary>
         internal static string UNIT_METER {
             get {
