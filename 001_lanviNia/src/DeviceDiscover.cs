@@ -350,8 +350,8 @@ namespace lanviNia
 					for( int index = 0; index < portNames.Length; index++ )
 					{
 						int l = portNames[ index ].Length;
-						// If any name longer than three characters ends in a non-digit, every name
-						// is treated as having a trailing character.
+						// If any name longer than three characters ends in a non-digit, the names
+						// that end in a non-digit are treated as having a trailing character.
 						if( l > 3 && !special.Contains( portNames[ index ][ l - 1 ] ) )
 						{
 							isDigit = true;
@@ -364,8 +364,8 @@ namespace lanviNia
 					{
 						string j = portNames[ index ];
 						// Example: with the flag set, "COM12x" becomes "COM12"; a name that ends
-						// in a digit also loses its last character.
-						if( isDigit ) { j = j.Substring( 0, j.Length - 1 ); }
+						// in a digit keeps it.
+						if( isDigit && !special.Contains( j[ j.Length - 1 ] ) ) { j = j.Substring( 0, j.Length - 1 ); }
 						if( !ports.Contains( j ) )
 						{
 							ports.Add( j );
@@ -543,7 +543,7 @@ namespace lanviNia
 		// *****************************************
 		public void ClearSend( SerialPort p )
 		{
-			lock( "ClearSend" ) 
+			lock( "Send" ) 
 			{
 				// The first call only creates the thread; there is no queue to clear yet.
 				if( sendThread == null ) { sendThread = new DeviceSendThread(); }

@@ -142,6 +142,7 @@ namespace lanviNia
         {
             _id = e.Id;
             _value = e.Value;
+            _unit = e.Unit;
             _param = e.Param;
         }
     }
@@ -371,8 +372,12 @@ namespace lanviNia
             {
                 this.Port.Open();
             }
-            catch
+            catch (Exception e)
             {
+                if (Logger.IsErrorEnabled)
+                {
+                    Logger.L.Error("Opening port at device.", e);
+                }
             }
         }
 
@@ -791,7 +796,7 @@ namespace lanviNia
                 if (!skipMonitor)
                 {
                     TimeSpan ts = DateTime.Now - _lastMonitoring;
-                    long tms = (ts.Days * 24 + ts.Hours) * 60 * 60 * 1000 + (ts.Minutes) * 60 * 1000 + (ts.Seconds) * 1000 + ts.Milliseconds;
+                    long tms = ((long)ts.Days * 24 + ts.Hours) * 60 * 60 * 1000 + (ts.Minutes) * 60 * 1000 + (ts.Seconds) * 1000 + ts.Milliseconds;
                     bool connected = tms <= getMonitorSleepMax();
                     if (connected != _isopen)
                     {
@@ -872,7 +877,7 @@ namespace lanviNia
 
         public void ClearSend(SerialPort p)
         {
-            lock (string.Intern("ClearSend_" + p.PortName))
+            lock (string.Intern("DeviceSend_" + p.PortName))
             {
                 if (sendThread == null)
                 {

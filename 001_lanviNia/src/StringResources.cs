@@ -33,8 +33,7 @@ namespace lanviNia
 			// A missing file leaves every default unchanged.
 			if( File.Exists( fileName ) == true )
 			{
-				// The reader is not disposed, so the file stays open until it is collected; the
-				// text is decoded with the system ANSI code page.
+				// The text is decoded with the system ANSI code page.
 				StreamReader sr = new StreamReader( fileName, Encoding.Default );
 				int c = 0;
 				bool ready = false;
@@ -82,6 +81,7 @@ namespace lanviNia
 						c++;
 					}
 				}
+				sr.Close();
 			}
 		}
 	}
