@@ -100,6 +100,7 @@ public class SettingsTests
         Assert.Equal(new[] { "Laser 1", "0815" }, XmlSettingsLoader.Load(file, typeof(string[])));
         File.Delete(file);
         Assert.Throws<FileNotFoundException>(() => XmlSettingsLoader.Load(file, typeof(string[])));
+        Assert.ThrowsAny<IOException>(() => XmlSettingsLoader.Save(Path.Combine(file, "settings.xml"), new[] { "x" }, typeof(string[])));
     }
 
     [Fact]

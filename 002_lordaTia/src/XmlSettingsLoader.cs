@@ -18,7 +18,7 @@ namespace lordaTia
             {
                 XmlSerializer ser = new XmlSerializer(type);
                 // A malformed document throws InvalidOperationException, which neither catch
-                // handles, and the stream is then left open.
+                // handles; the stream is still disposed.
                 settings = ser.Deserialize(f);
             }
             catch (SerializationException e)
@@ -31,23 +31,26 @@ namespace lordaTia
                 Console.WriteLine(ex.Message);
                 settings = null;
             }
+            finally
+            {
+                f.Dispose();
+            }
             // Returns null only after a SerializationException or IOException.
-            f.Dispose();
             return settings;
         }
 
         /// <summary>
-        /// Creates or overwrites the file; any error is only written to the console, so callers
-        /// cannot tell if the save failed.
+        /// Creates or overwrites the file; an error is written to the console and thrown on to the
+        /// caller.
         /// </summary>
         static public void Save(string filename, Object sArr, Type type)
         {
+            StreamWriter f = null;
             try
             {
-                StreamWriter f = new StreamWriter(filename); // Open the streamwriter
+                f = new StreamWriter(filename); // Open the streamwriter
                 XmlSerializer ser = new XmlSerializer(type);
                 ser.Serialize(f, sArr);
-                // If Serialize throws, Close is skipped and the file stays open.
                 f.Close();
                 f.Dispose();
                 return;
@@ -55,6 +58,8 @@ namespace lordaTia
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
+                if (f != null) f.Dispose();
+                throw;
             }
         }
 
