@@ -74,15 +74,14 @@ namespace lordaTia
             {
                 try
                 {
-                    // A missing key gives null here, not the default below, because
-                    // Convert.ToString(null) does not throw.
-                    return Convert.ToString(System.Configuration.ConfigurationManager.AppSettings["logging_filename"]);
+                    // As in ConfigFilename, an empty or missing value falls back to the default name.
+                    string s = Convert.ToString(System.Configuration.ConfigurationManager.AppSettings["logging_filename"]);
+                    if (!string.IsNullOrEmpty(s)) return s;
                 }
                 catch
                 {
 
                 }
-                // Reached only if reading the setting throws.
                 return "sytetoBTA.log";
             }
         }
@@ -94,8 +93,7 @@ namespace lordaTia
                 try
                 {
                     string s = Convert.ToString(System.Configuration.ConfigurationManager.AppSettings["config_filename"]);
-                    // Unlike LoggingFilename, an empty or missing value falls back to the default
-                    // name.
+                    // An empty or missing value falls back to the default name.
                     if (string.IsNullOrEmpty(s)) return "sytetoBTA.config";
                     else return s;
                 }
@@ -113,13 +111,12 @@ namespace lordaTia
             {
                 string path="\\syteto\\sytetoBTA\\2011";
                 // An optional file beside the executable can replace the data folder; only its
-                // first line is read.
+                // first line is read, and an empty file leaves the default.
                 string inifile = Application.StartupPath + "\\appdata_path.ini";
                 if (File.Exists(inifile))
                 {
-                    // An empty ini file throws IndexOutOfRangeException here, which the getter
-                    // does not catch.
-                    path=File.ReadAllLines(inifile)[0]; 
+                    string[] lines = File.ReadAllLines(inifile);
+                    if (lines.Length > 0) path=lines[0]; 
                 }
                     
                 // The path is appended as text, so it must start with a backslash, e.g.

@@ -330,7 +330,7 @@ namespace lordaTia
         /// <summary>
         /// Returns Text unchanged.
         /// </summary>
-        public string ToString()
+        public override string ToString()
         {
             return this.Text;
         }
