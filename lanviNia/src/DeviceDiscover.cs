@@ -273,7 +273,7 @@ namespace lanviNia
 			catch( Exception ex )
 			{
 				if( onMessage != null )
-					{ onMessage( this, new MessageEventArgs( ( (SerialPort)sender != null ? ((SerialPort)sender).PortName : "NONE" ), MessageEventArgs.MessageEventType.ERROR, ex.Message ) ); }
+					{ onMessage( this, new MessageEventArgs( ( sender != null ? ((SerialPort)sender).PortName : "NONE" ), MessageEventArgs.MessageEventType.ERROR, ex.Message ) ); }
 
 				if( lordaTia.Logger.IsErrorEnabled )
 					{ lordaTia.Logger.L.Error( "", ex ); }
@@ -299,12 +299,12 @@ namespace lanviNia
 			ResetDevices();
 			
 			// Get stop mode
-			bool threaded = false;
+			bool stopAfterFirstLaser = false;
 			try
 			{
 				// A missing or invalid setting leaves the search running over all ports.
 				if( lordaTia.Settings.Base.Base["stop_search_after_first_laser"] != null )
-					{ threaded = System.Convert.ToBoolean( lordaTia.Settings.Base.Base["stop_search_after_first_laser"].Value ); }
+					{ stopAfterFirstLaser = System.Convert.ToBoolean( lordaTia.Settings.Base.Base["stop_search_after_first_laser"].Value ); }
 			} catch {}
 
 			try
@@ -342,19 +342,19 @@ namespace lanviNia
 					string[] portNames = lordaTia.SystemSettings.PortNames;
 					
 					// Check ports for bluetooth (has allready added port numbers)
-					bool isDigit = false;
+					bool trailingCharacter = false;
 					// Characters that count as digits when checking the last character of a port
 					// name.
-					List<char> special = new List<char> { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9' };
+					List<char> digits = new List<char> { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9' };
 					
 					for( int index = 0; index < portNames.Length; index++ )
 					{
 						int l = portNames[ index ].Length;
 						// If any name longer than three characters ends in a non-digit, the names
 						// that end in a non-digit are treated as having a trailing character.
-						if( l > 3 && !special.Contains( portNames[ index ][ l - 1 ] ) )
+						if( l > 3 && !digits.Contains( portNames[ index ][ l - 1 ] ) )
 						{
-							isDigit = true;
+							trailingCharacter = true;
 							break;
 						}
 					}
@@ -362,13 +362,13 @@ namespace lanviNia
 					// Add available ports
 					for( int index = ( portNames.Length - 1 ); index >= 0; index-- )
 					{
-						string j = portNames[ index ];
+						string name = portNames[ index ];
 						// Example: with the flag set, "COM12x" becomes "COM12"; a name that ends
 						// in a digit keeps it.
-						if( isDigit && !special.Contains( j[ j.Length - 1 ] ) ) { j = j.Substring( 0, j.Length - 1 ); }
-						if( !ports.Contains( j ) )
+						if( trailingCharacter && !digits.Contains( name[ name.Length - 1 ] ) ) { name = name.Substring( 0, name.Length - 1 ); }
+						if( !ports.Contains( name ) )
 						{
-							ports.Add( j );
+							ports.Add( name );
 						}
 					}
 
@@ -379,7 +379,7 @@ namespace lanviNia
 						if( onMessage != null ) { onMessage( this, new MessageEventArgs( portName, MessageEventArgs.MessageEventType.STATUS, "Identify device at port '" + portName + "'." ) ); }
 	
 						// Stop discovering if a device was already found and the search stops after the first one
-						if( deviceFound && threaded ) { break; }
+						if( deviceFound && stopAfterFirstLaser ) { break; }
 						
 						// Discover
 						lock( doDiscover_lock )

@@ -17,7 +17,7 @@ namespace lanviNia
         public static int ParseWI(string s)
         {
             int wi = -1;
-            int tmp = -1;
+            int parsed = -1;
             try
             {
                 // Tokens shorter than two characters give -1 and are dropped by ParseData.
@@ -25,32 +25,32 @@ namespace lanviNia
                 {
                     return wi;
                 }
-                if (int.TryParse(s.Substring(0, 2), out tmp))
+                if (int.TryParse(s.Substring(0, 2), out parsed))
                 {
-                    wi = tmp;
+                    wi = parsed;
                 }
                 // Ids 31, 40 and 50 are prefixes of longer ids: "314" needs three digits, "4001"
                 // and "5000" need four. If the longer prefix is not numeric, the two-digit id
                 // stays.
                 if (31 == wi)
                 {
-                    if (int.TryParse(s.Substring(0, 3), out tmp))
+                    if (int.TryParse(s.Substring(0, 3), out parsed))
                     {
-                        wi = tmp;
+                        wi = parsed;
                     }
                 }
                 if (40 == wi)
                 {
-                    if (int.TryParse(s.Substring(0, 4), out tmp))
+                    if (int.TryParse(s.Substring(0, 4), out parsed))
                     {
-                        wi = tmp;
+                        wi = parsed;
                     }
                 }
                 if (50 == wi)
                 {
-                    if (int.TryParse(s.Substring(0, 4), out tmp))
+                    if (int.TryParse(s.Substring(0, 4), out parsed))
                     {
-                        wi = tmp;
+                        wi = parsed;
                     }
                 }
             }
@@ -84,20 +84,19 @@ namespace lanviNia
         /// </summary>
         public static WIItem[] ParseData(string s)
         {
-            ArrayList wii = new ArrayList();
+            ArrayList items = new ArrayList();
             // Splitting on single spaces yields empty tokens for repeated spaces; ParseWI returns
             // -1 for them, so they are skipped.
-            string[] strings = s.Split(' ');
-            foreach (string ss in strings)
+            string[] words = s.Split(' ');
+            foreach (string word in words)
             {
-                WIItem tmp = new WIItem();
-                int wi = ParseWI(ss.Trim());
+                int wi = ParseWI(word.Trim());
                 if (wi != -1)
                 {
-                    tmp = new WIItem(wi);
+                    WIItem item = new WIItem(wi);
                     object[] value = null;
                     string unit = "00";
-                    switch (tmp.Id)
+                    switch (item.Id)
                     {
                         case 13:
                             {
@@ -133,7 +132,7 @@ namespace lanviNia
                         case 5001:
                             {
                                 // The value fields below are cut from the whole line s, not from
-                                // the token ss, so every item of one line reads the same offsets;
+                                // the word, so every item of one line reads the same offsets;
                                 // a line shorter than 15 characters throws.
                                 value = new object[] { s.Substring(7, 8) };
                                 break;
@@ -149,12 +148,12 @@ namespace lanviNia
 
                     }
                     // Ids not listed in the switch still produce an item, with a null Value.
-                    tmp.Value = value;
-                    tmp.Unit = unit;
-                    wii.Add(tmp);
+                    item.Value = value;
+                    item.Unit = unit;
+                    items.Add(item);
                 }
             }
-            return (WIItem[])wii.ToArray(typeof( WIItem ));
+            return (WIItem[])items.ToArray(typeof( WIItem ));
         }
         #endregion
     }

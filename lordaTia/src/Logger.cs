@@ -26,8 +26,8 @@ namespace lordaTia
             if (ApplicationSettings.Logging == true)
             {
 
-                string configpath = System.IO.Path.Combine(ApplicationSettings.RoamingUserConfigPath, ApplicationSettings.LoggingFilename);
-                SetEnvironmentVariable("BJCBTA_LOGFILE", configpath);
+                string logfile = System.IO.Path.Combine(ApplicationSettings.RoamingUserConfigPath, ApplicationSettings.LoggingFilename);
+                SetEnvironmentVariable("BJCBTA_LOGFILE", logfile);
                 log4net.Config.XmlConfigurator.Configure();
 
                 // Cached once, so later changes to ApplicationSettings.Logging are not seen. The

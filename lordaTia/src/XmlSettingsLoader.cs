@@ -43,14 +43,14 @@ namespace lordaTia
         /// Creates or overwrites the file; an error is written to the console and thrown on to the
         /// caller.
         /// </summary>
-        static public void Save(string filename, Object sArr, Type type)
+        static public void Save(string filename, Object settings, Type type)
         {
             StreamWriter f = null;
             try
             {
                 f = new StreamWriter(filename); // Open the streamwriter
                 XmlSerializer ser = new XmlSerializer(type);
-                ser.Serialize(f, sArr);
+                ser.Serialize(f, settings);
                 f.Close();
                 f.Dispose();
                 return;
