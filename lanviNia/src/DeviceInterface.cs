@@ -141,11 +141,10 @@ namespace lanviNia
 			KeySendConfiguration config = new KeySendConfiguration();
 			
 			// Add default parameters, if not set
-			Dictionary<string, string> d = param;
 			// The caller's dictionary is filled in place, so the key is also visible to the event
 			// listeners.
-			if( !d.ContainsKey( "device_value" ) ) { d.Add( "device_value", Convert.ToString( value ) ); }
-			if( CanSendKey && EnableSendKey ) { new KeySendItem( config, d ).Send(); }
+			if( !param.ContainsKey( "device_value" ) ) { param.Add( "device_value", Convert.ToString( value ) ); }
+			if( CanSendKey && EnableSendKey ) { new KeySendItem( config, param ).Send(); }
 		}
 		
 		public bool CanSendKey

@@ -661,7 +661,7 @@ namespace lanviNia
             {
                 if ( null != this.onMessage)
                 {
-                    this.onMessage.Invoke(this, new MessageEventArgs((SerialPort)sender != null ? ((SerialPort)sender).PortName : "NONE", MessageEventArgs.MessageEventType.ERROR, ex.Message));
+                    this.onMessage.Invoke(this, new MessageEventArgs(sender != null ? ((SerialPort)sender).PortName : "NONE", MessageEventArgs.MessageEventType.ERROR, ex.Message));
                 }
                 if (Logger.IsErrorEnabled)
                 {
